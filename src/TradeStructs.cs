@@ -95,7 +95,7 @@ namespace ZensaTix
         Cancelled = 3, // 已撤销
     }
 
-    internal enum STKCN_OrderStatus
+    public enum OrderStatus
     {
         Submitted = 1, // 己提交
         Queued = 2,    // 挂起等待

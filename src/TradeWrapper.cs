@@ -4,6 +4,7 @@ using System.Linq;
 using CommonClassLib;
 using ShZdKsGoldTApi;
 using CommonClassLib.Log;
+using Log = CommonClassLib.Log;
 using CommonClassLib.Tools;
 using System.Threading;
 using ShZdKsGoldCommon;
@@ -359,13 +360,13 @@ namespace ZensaTix
                 Log.LogManagement.Log("gold_trade", Level.Debug, "CTP respond. function:{0} isLast:{1}",
                     ((TradeInfoType)info.InfoType).ToString(), info.isLast.ToString());
 
-                if (info.InfoType == (int)TradeInfoType.OnConnect)
+                if (info.InfoType == (int)TradeInfoType.Register)
                 {//连接交易成功
                     Log.LogManagement.Log("gold_trade", "register success!");
                     this.IsRegister = true;
                     registerKey.Set();
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspUserLogin)
+                if (info.InfoType == (int)TradeInfoType.Login)
                 {//登录应答
                     if (isError)
                     {
@@ -390,7 +391,7 @@ namespace ZensaTix
                             ClientID, SessionID.ToString(), FrontID.ToString());
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspUserLogout)
+                if (info.InfoType == (int)TradeInfoType.LogOut)
                 {//登出应答
                     if (isError)
                     {
@@ -404,7 +405,7 @@ namespace ZensaTix
                         Log.LogManagement.Log("gold_trade", "logout success!");
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspQryInstrument)
+                if (info.InfoType == (int)TradeInfoType.QueryInstrument)
                 {//查询合约应答
                     if (isError)
                     {
@@ -425,7 +426,7 @@ namespace ZensaTix
                         }
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspQryInvestorPosition)
+                if (info.InfoType == (int)TradeInfoType.QueryPosition)
                 {//查询持仓应答
                     if (isError)
                     {
@@ -475,7 +476,7 @@ namespace ZensaTix
                         }
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspQryTradingAccount)
+                if (info.InfoType == (int)TradeInfoType.QueryFund)
                 {//查询资金应答
                     if (isError)
                     {
@@ -493,7 +494,7 @@ namespace ZensaTix
                         }
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspQryOrder)
+                if (info.InfoType == (int)TradeInfoType.QueryOrder)
                 {//查询委托应答
                     if (isError)
                     {
@@ -515,7 +516,7 @@ namespace ZensaTix
                         }
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspQryTrade)
+                if (info.InfoType == (int)TradeInfoType.QueryDeal)
                 {//查询成交应答
                     if (isError)
                     {
@@ -538,7 +539,7 @@ namespace ZensaTix
                 }
 
                 //委托、撤单、成交信息返回
-                if (info.InfoType == (int)TradeInfoType.OnRspOrderInsert)
+                if (info.InfoType == (int)TradeInfoType.InsertOrder)
                 {//录入委托错误
                     if (isError)
                     {
@@ -551,12 +552,12 @@ namespace ZensaTix
                         Log.LogManagement.Log("gold_trade", Level.Warn, "insert order failed! {0}", packet);
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspOrderAction)
+                if (info.InfoType == (int)TradeInfoType.CancelOrder)
                 {//撤销委托返回
                     CThostFtdcRspInputOrderActionField order = (CThostFtdcRspInputOrderActionField)info.obj1;
                     Log.LogManagement.Log("gold_trade", Level.Debug, "cancel order return. {0} ", order);
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRtnOrder)
+                if (info.InfoType == (int)TradeInfoType.OrderNotify)
                 {//委托推送
                     CThostFtdcOrderField order = (CThostFtdcOrderField)info.obj1;
                     Log.LogManagement.Log("gold_trade", Level.Debug, "order notify arrived. {0}", order);
@@ -571,7 +572,7 @@ namespace ZensaTix
                         DoQueryHold();
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRtnTrade)
+                if (info.InfoType == (int)TradeInfoType.TradeNotify)
                 {//成交推送
                     CThostFtdcTradeField deal = (CThostFtdcTradeField)info.obj1;
                     Log.LogManagement.Log("gold_trade", Level.Debug, "deal notify arrived. {0}", deal);
@@ -585,7 +586,7 @@ namespace ZensaTix
                         DoQueryHold();
                     }
                 }
-                if (info.InfoType == (int)TradeInfoType.OnRspError)
+                if (info.InfoType == (int)TradeInfoType.Error)
                 {//业务出错
                     Log.LogManagement.Log("gold_trade", Level.Warn, "business error! {0}", packet);
                 }
