@@ -60,8 +60,8 @@ namespace ZensaTix
         private Dictionary<string, CThostFtdcTradingAccountField> FundBuffer = new Dictionary<string, CThostFtdcTradingAccountField>();
         private Dictionary<string, CThostFtdcTradeField> DealBuffer = new Dictionary<string, CThostFtdcTradeField>();
         /// <summary>
-        /// This buffer is written under two key schemes: SaveRequestOrder uses OrderRef and
-        /// SaveOrder uses LocalOrderNo.
+        /// The exchange's orders, keyed by LocalOrderNo (SaveOrder). Request copies, keyed by
+        /// OrderRef, are kept apart in OrderRequestBuffer.
         /// </summary>
         private Dictionary<string, CThostFtdcOrderField> OrderBuffer = new Dictionary<string, CThostFtdcOrderField>();
         private Dictionary<string, CThostFtdcOrderField> OrderRequestBuffer = new Dictionary<string, CThostFtdcOrderField>();
@@ -498,6 +498,8 @@ namespace ZensaTix
                 {//查询委托应答
                     if (isError)
                     {
+                        // Nothing to report is an error reply: an empty list, and pushes go on.
+                        IsSubOrders = true;
                         QueryOrderReturn(SUCCESS_RETURN, "");
                         Log.LogManagement.Log("gold_trade", Level.Warn, "query order failed! {0}", packet);
                     }
@@ -509,8 +511,8 @@ namespace ZensaTix
 
                         if (info.isLast)
                         {
-                            // Order pushes are forwarded only after the first full order query has
-                            // finished. Before that they are just cached.
+                            // Order pushes are forwarded only after the first order query has
+                            // finished, with records or empty. Before that they are just cached.
                             IsSubOrders = true;
                             QueryOrderReturn(SUCCESS_RETURN, "");
                         }
@@ -520,6 +522,7 @@ namespace ZensaTix
                 {//查询成交应答
                     if (isError)
                     {
+                        IsSubDeals = true;
                         QueryTradeReturn(SUCCESS_RETURN, "");
                         Log.LogManagement.Log("gold_trade", Level.Warn, "query trade failed! {0}", packet);
                     }
@@ -530,8 +533,8 @@ namespace ZensaTix
                         SaveDeal(deal);
                         if (info.isLast)
                         {
-                            // Fill pushes are forwarded only after the first full trade query has
-                            // finished. Before that they are just cached.
+                            // Fill pushes are forwarded only after the first trade query has
+                            // finished, with records or empty. Before that they are just cached.
                             IsSubDeals = true;
                             QueryTradeReturn(SUCCESS_RETURN, "");
                         }
@@ -1182,7 +1185,7 @@ namespace ZensaTix
         {
             string key = order.OrderRef;
             // Add throws if this OrderRef is already a key.
-            lock (OrderBuffer) OrderBuffer.Add(key, order);
+            lock (OrderRequestBuffer) OrderRequestBuffer.Add(key, order);
         }
 
         /// <summary>
@@ -1245,8 +1248,8 @@ namespace ZensaTix
         /// <returns></returns>
         private CThostFtdcOrderField GetRequestOrder(string orderRef)
         {
-            lock (OrderBuffer)
-                return this.OrderBuffer[orderRef];
+            lock (OrderRequestBuffer)
+                return this.OrderRequestBuffer[orderRef];
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the outside gold market-data library (ShZdKsGold), which can't be had here.
+// Stand-in for the outside gold market-data library (ShZdKsGold), which can't be had here: each
+// call goes to the in-process exchange of Exchange.cs, and the replies come back through MInfohander.
 using ShZdKsGoldCommon;
 
 namespace ShZdKsGoldMApi
@@ -9,8 +10,15 @@ namespace ShZdKsGoldMApi
 
         public event MInfoEventHandler MInfohander;
 
-        public void connectMarket(string address) { }
-        public void loginMarket(string userId, string password, int type) { }
-        public void askMarket(string instId) { }
+        private readonly Session session;
+
+        public ShZdKsGoldMarketLib()
+        {
+            session = new Session(info => MInfohander?.Invoke(this, new InfoEventHandler { EventArg = info }));
+        }
+
+        public void connectMarket(string address) { session.Connect(address); }
+        public void loginMarket(string userId, string password, int type) { session.Exchange?.Login(session, userId, password, false); }
+        public void askMarket(string instId) { session.Exchange?.Subscribe(session, instId); }
     }
 }
