@@ -87,9 +87,7 @@ namespace ZensaTix
             // value is used and errorInfo stays empty.
             var respond_info = hasError ? (CThostFtdcRspInfoField)e.EventArg.obj2 : default(CThostFtdcRspInfoField);
             string errorInfo = hasError ? respond_info.ErrorID + ":" + respond_info.ErrorMsg : "";
-            // The log line names the function by casting InfoType to TradeInfoType, not
-            // MarketInfoType.
-            Log.Log("gold_trade", Log.Level.DEBUG, "CTP respond. function:{0} isLast:{1}", ((TradeInfoType)otherInfo.InfoType).ToString(), otherInfo.isLast.ToString());
+            Log.Log("gold_trade", Log.Level.DEBUG, "CTP respond. function:{0} isLast:{1}", ((MarketInfoType)otherInfo.InfoType).ToString(), otherInfo.isLast.ToString());
 
             #region 连接
             // Connection reply: sets the flag and raises OnConnected again, in addition to the
@@ -203,11 +201,12 @@ namespace ZensaTix
             }
             #endregion
             #region 订阅合约
-            // A subscription reply is logged only as an error and is not forwarded through
+            // A failed subscription is logged as an error and reported through
             // OnSubMarketResultArrived.
             if (otherInfo.InfoType == 2)
             {
                 Log.Log("gold_market", Log.Level.ERROR, "business error! {0}", errorInfo);
+                OnSubMarketResultArrived(false, errorInfo);
             }
             #endregion
         }
@@ -274,11 +273,9 @@ namespace ZensaTix
 
         public void SubMarket(params string[] marketIDs)
         {
-            // string.Join throws on a null array here, before the null check below, and that throw
-            // is not caught.
-            Log.Log("gold_market", "UI SubMarket. markets:" + string.Join(",",marketIDs));
             // An empty or missing list falls back to the single instrument "10".
             if ((marketIDs == null) || (marketIDs.Length == 0)) marketIDs = new string[] {"10"}; // Au99.95, 现货金
+            Log.Log("gold_market", "UI SubMarket. markets:" + string.Join(",",marketIDs));
             try
             {
                 // Instruments are requested one by one; an exception stops the remaining requests
