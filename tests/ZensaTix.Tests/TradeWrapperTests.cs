@@ -59,10 +59,10 @@ namespace ZensaTix.Tests
             Assert.Equal(4, status.status);
             Assert.Equal(400.5m, status.filledAdvPrice);
 
-            // Margin of the open long: 400.5 x 2 x 1000 x 0.1.
-            var fund = TradeFront.Body<AccountResponseInfo>(buyer.WaitFor("AccoStLs"));
+            // Margin of the open long: 400.5 x 2 x 1000 x 0.1. A refresh from before the fill may come first.
+            var fund = TradeFront.Body<AccountResponseInfo>(buyer.WaitFor("AccoStLs", m => TradeFront.Body<AccountResponseInfo>(m).margin != "0"));
             Assert.Equal("80100", fund.margin);
-            var hold = TradeFront.Body<HoldResponseInfoStock>(buyer.WaitFor("HoldStLs"));
+            var hold = TradeFront.Body<HoldResponseInfoStock>(buyer.WaitFor("HoldStLs", m => m.infoT != ""));
             Assert.Equal(new[] { "1", "2" }, new[] { hold.FDirect, hold.FHoldVol.ToString() });
         }
 
@@ -95,11 +95,11 @@ namespace ZensaTix.Tests
             var instruments = TradeFront.Records<ContractStockHK>(front.WaitFor("ContStLs"));
             Assert.Equal(new[] { "10", "11", "12" }, instruments.Select(i => i.FCommodityNo));
             Assert.Equal(new[] { 2, 2, 0 }, instruments.Select(i => i.FDotNum));
-            var hold = TradeFront.Records<HoldResponseInfoStock>(front.WaitFor("HoldStLs")).Single();
+            var hold = TradeFront.Records<HoldResponseInfoStock>(front.WaitFor("HoldStLs", m => m.infoT != "")).Single();
             Assert.Equal(new[] { 4, 4 }, new[] { hold.FHoldVol, hold.FCanTradeVol });
             // 1,000,000 less the position margin (5200 x 4 x 0.08) and the margin frozen by the
             // 6 resting lots (5200 x 6 x 0.08).
-            var fund = TradeFront.Records<AccountResponseInfo>(front.WaitFor("AccoStLs")).Single();
+            var fund = TradeFront.Records<AccountResponseInfo>(front.WaitFor("AccoStLs", m => TradeFront.Body<AccountResponseInfo>(m).margin != "0")).Single();
             Assert.Equal(new[] { "995840", "1664", "2496" }, new[] { fund.todayCanUse, fund.margin, fund.freezenMoney });
             var order = TradeFront.Records<OrderResponseInfo>(front.WaitFor("OrdeStLs")).Single();
             Assert.Equal(new[] { "4", "3", "5200" }, new[] { order.filledNumber, order.orderState, order.filledPrice });
@@ -114,7 +114,7 @@ namespace ZensaTix.Tests
             front.Order("1", "400", "1", "0");
             Assert.Equal("1", TradeFront.Body<OrderResponseInfo>(front.WaitFor("OrdeStHK")).addReduce);
             front.Order("2", "400", "1", "1");
-            front.WaitFor("HoldStLs");
+            front.WaitFor("HoldStLs", m => m.infoT != "");
 
             front.Order("2", "401", "1", "0");
             Assert.Equal("2", TradeFront.Body<OrderResponseInfo>(front.WaitFor("OrdeStHK", m => m.errorCode == "00000" && TradeFront.Body<OrderResponseInfo>(m).orderPrice == "401")).addReduce);
