@@ -121,6 +121,23 @@ namespace ZensaTix.Tests
         }
 
         [Fact]
+        public void AClosedOutPositionLeavesTheListAndAutoAddReduceOpensAgain()
+        {
+            var front = new TradeFront(TradeFront.NewHost()).Login();
+            front.Order("1", "400", "1");
+            front.Order("2", "400", "1");
+            while (front.WaitFor("HoldStLs").infoT == "") { }
+            front.Order("2", "399", "1", "2");
+            front.Order("1", "399", "1", "2");
+            // Refreshes list the held sides until the close-out fills; then the list is empty.
+            while (front.WaitFor("HoldStLs").infoT != "") { }
+
+            front.Order("2", "405", "1", "0");
+            NetInfo opened = front.WaitFor("OrdeStHK", m => TradeFront.Body<OrderResponseInfo>(m).orderPrice == "405");
+            Assert.Equal(new[] { "00000", "1" }, new[] { opened.errorCode, TradeFront.Body<OrderResponseInfo>(opened).addReduce });
+        }
+
+        [Fact]
         public void ARejectedOrderComesBackWithStatus7()
         {
             var front = new TradeFront(TradeFront.NewHost()).Login();
