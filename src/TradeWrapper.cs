@@ -166,8 +166,9 @@ namespace ZensaTix
                                         case "HoldStLs"://查持仓
                                             // A position query passes the request's
                                             // localSystemCode. Queries queued by DoQueryHold leave
-                                            // that field unset. HoldBuffer is emptied first, so
-                                            // the replies rebuild it and a closed-out side goes.
+                                            // that field unset.
+                                            // HoldBuffer is emptied first, so the replies rebuild
+                                            // it and a closed-out side leaves it.
                                             lock (HoldBuffer) HoldBuffer.Clear();
                                             tradeOperator.qryInvestorPosition("", request.localSystemCode);
                                             break;
