@@ -34,12 +34,10 @@ namespace ZensaTix.Example
             tradeWrapper.OnMessageReturn += info => Print(info.MyToString());
 
             QuoteWrapper quoteWrapper = new QuoteWrapper(market[0], int.Parse(market[1]));
-            int connected = 0;
-            // OnConnected comes twice, from Connect and from the library's reply: log in once.
             quoteWrapper.OnConnected += (ok, error) =>
             {
                 Print("OnConnected " + ok + " " + error);
-                if (ok && Interlocked.Exchange(ref connected, 1) == 0) quoteWrapper.Login(args[2], args[3]);
+                if (ok) quoteWrapper.Login(args[2], args[3]);
             };
             quoteWrapper.OnLoginResultArrived += (ok, error) =>
             {

@@ -39,7 +39,7 @@ namespace ZensaTix
 
         /// <summary>
         /// Fields are assigned directly, so reference-typed members end up shared with the
-        /// original. OperatorType is not copied and stays zero in the clone.
+        /// original.
         /// </summary>
         public object Clone()
         {
@@ -57,7 +57,8 @@ namespace ZensaTix
                 localSystemCode = localSystemCode,
                 systemCode = systemCode,
                 todayCanUse = todayCanUse,
-                BaseCode = BaseCode
+                BaseCode = BaseCode,
+                OperatorType = OperatorType
             };
         }
 

@@ -90,14 +90,14 @@ namespace ZensaTix
             Log.Log("gold_trade", Log.Level.DEBUG, "CTP respond. function:{0} isLast:{1}", ((MarketInfoType)otherInfo.InfoType).ToString(), otherInfo.isLast.ToString());
 
             #region 连接
-            // Connection reply: sets the flag and raises OnConnected again, in addition to the
-            // raise already done in Connect.
+            // Connection reply: sets the flag and raises OnConnected, unless Connect already has.
             if (otherInfo.InfoType == 1)
             {
                 try
                 {
-                    IsConnect = true;
-                    OnConnected(true, string.Empty);
+                    bool raised;
+                    lock (this) { raised = IsConnect; IsConnect = true; }
+                    if (!raised) OnConnected(true, string.Empty);
                     Log.Log("gold_market", Log.Level.DEBUG, "connect return.");
                 }
                 catch (Exception ex) { LogException(ex); }
@@ -208,6 +208,11 @@ namespace ZensaTix
                 Log.Log("gold_market", Log.Level.ERROR, "business error! {0}", errorInfo);
                 OnSubMarketResultArrived(false, errorInfo);
             }
+            // A subscription reply reports its result the same way.
+            if (otherInfo.InfoType == 6)
+            {
+                OnSubMarketResultArrived(!hasError, errorInfo);
+            }
             #endregion
         }
 
@@ -235,16 +240,19 @@ namespace ZensaTix
                 try
                 {
                     string address = this.IP + ":" + this.Port.ToString();
+                    this.IsConnect = false;
                     marketOperator.connectMarket(address);
                     lastOperateInfoType = MarketInfoType.Connect;
-                    this.IsConnect = true;
-                    // Raised right after connectMarket returns without an exception, whatever the
-                    // server later replies.
-                    OnConnected(true, string.Empty);      // 假设连接一定成功                  
+                    // Raised right after connectMarket returns without an exception, unless the
+                    // library's connection reply has raised it already: once a connection.
+                    bool raised;
+                    lock (this) { raised = this.IsConnect; this.IsConnect = true; }
+                    if (!raised) OnConnected(true, string.Empty);      // 假设连接一定成功                  
                 }
                 catch (Exception ex)
                 {
                     LogException(ex);
+                    OnConnected(false, ex.Message);
                 }
             });
 
@@ -268,6 +276,7 @@ namespace ZensaTix
             catch (Exception ex)
             {
                 LogException(ex);
+                OnLoginResultArrived(false, ex.Message);
             }
         }
 

@@ -68,6 +68,10 @@ namespace ZensaTix
         //查询线程
         private Thread queryThread;
         private bool IsThreadRun;
+        /// <summary>
+        /// The query thread's loop, kept so that a login after a logout can start it again.
+        /// </summary>
+        private ThreadStart queryThreadStart;
 
         //常量字段
         private const string USER_TYPE = "5";
@@ -138,11 +142,11 @@ namespace ZensaTix
                 IsThreadRun = true;
                 // The query thread drains QueryRequestBuffer every 50 ms and sends the queued
                 // queries one by one, 1.1 seconds apart.
-                this.queryThread = new Thread(new ThreadStart(() =>
+                this.queryThread = new Thread(queryThreadStart = new ThreadStart(() =>
                 {
                     try
                     {
-                        while (IsThreadRun)
+                        while (IsThreadRun && queryThread == Thread.CurrentThread)
                         {
                             List<NetInfo> pendingQueryList = null;
                             // The pending queries are copied and the buffer is cleared under one
@@ -192,7 +196,7 @@ namespace ZensaTix
                             }
                             // Short pause between polls when nothing is pending. IsThreadRun is
                             // checked again on each pass, so clearing it stops the loop after the
-                            // current batch.
+                            // current batch, as does a newer thread taking queryThread.
                             Thread.Sleep(50);
                         }
                     }
@@ -389,6 +393,13 @@ namespace ZensaTix
                         // login at 14:30:22 gives 143022, so the first NewRequestID returns
                         // 143023.
                         RequestID = int.Parse(DateTime.Now.ToString("HHmmss"));
+                        // A logout stopped the query thread, so a new login starts it again.
+                        if (queryThread == null && queryThreadStart != null)
+                        {
+                            IsThreadRun = true;
+                            queryThread = new Thread(queryThreadStart) { Name = "WELROZO_GOLD_QUERY_THREAD", IsBackground = true };
+                            queryThread.Start();
+                        }
                         LoginReturn(SUCCESS_RETURN, "", loginRsp);
                         Log.LogManagement.Log("gold_trade", "login success! clientID:{0} sessionID:{1} frontID:{2}",
                             ClientID, SessionID.ToString(), FrontID.ToString());
@@ -433,7 +444,7 @@ namespace ZensaTix
                 {//查询持仓应答
                     if (isError)
                     {
-                        QueryHoldReturn(SUCCESS_RETURN, "");
+                        QueryHoldReturn(DEFAULT_ERROR_RETURN, packet);
                         Log.LogManagement.Log("gold_trade", Level.Warn, "query position failed! {0}", packet);
                     }
                     else
@@ -501,9 +512,10 @@ namespace ZensaTix
                 {//查询委托应答
                     if (isError)
                     {
-                        // Nothing to report is an error reply: an empty list, and pushes go on.
+                        // An error reply, such as nothing to report, still ends the first query:
+                        // the error goes back, and pushes go on.
                         IsSubOrders = true;
-                        QueryOrderReturn(SUCCESS_RETURN, "");
+                        QueryOrderReturn(DEFAULT_ERROR_RETURN, packet);
                         Log.LogManagement.Log("gold_trade", Level.Warn, "query order failed! {0}", packet);
                     }
                     else
@@ -526,7 +538,7 @@ namespace ZensaTix
                     if (isError)
                     {
                         IsSubDeals = true;
-                        QueryTradeReturn(SUCCESS_RETURN, "");
+                        QueryTradeReturn(DEFAULT_ERROR_RETURN, packet);
                         Log.LogManagement.Log("gold_trade", Level.Warn, "query trade failed! {0}", packet);
                     }
                     else
@@ -686,7 +698,7 @@ namespace ZensaTix
                 filledTime = deal.MatchTime.ToString(),
                 commsion = deal.Trade_fee.ToString(),
                 HTSCode = MISSING_PARAM,
-                errorCode = GetOrder(deal.LocalOrderNo).Price.ToString(),
+                errorCode = "",
                 deliveryDate = MISSING_DATE,
                 filledType = MISSING_PARAM,
                 orderType = MISSING_PARAM,
@@ -913,7 +925,7 @@ namespace ZensaTix
                         filledTime = raw.MatchTime,
                         commsion = raw.Trade_fee.ToString(),
                         HTSCode = MISSING_PARAM,
-                        errorCode = GetOrder(raw.LocalOrderNo).Price.ToString(),
+                        errorCode = "",
                         deliveryDate = MISSING_DATE,
                         filledType = MISSING_PARAM,
                         orderType = raw.Order_flag.ToString(),

@@ -54,7 +54,7 @@ namespace ShZdKsGoldCommon
     {
         public const int Connect = 1, Error = 2, Login = 3, LogOut = 4, QueryInstrument = 5, InsertOrder = 6,
             OrderNotify = 7, CancelOrder = 9, TradeNotify = 11, QueryFund = 12, QueryOrder = 14, QueryDeal = 15,
-            QueryPosition = 16, MarketNotify = 5;
+            QueryPosition = 16, MarketNotify = 5, Subscribe = 6;
     }
 
     internal class Account
@@ -441,6 +441,7 @@ namespace ShZdKsGoldCommon
                 }
                 var subscription = new KeyValuePair<Session, Instrument>(session, instrument);
                 if (!subscriptions.Contains(subscription)) subscriptions.Add(subscription);
+                session.Post(InfoTypes.Subscribe, null);
                 session.Post(InfoTypes.MarketNotify, Depth(instrument));
             }
         }

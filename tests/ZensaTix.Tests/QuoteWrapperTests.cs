@@ -21,7 +21,7 @@ namespace ZensaTix.Tests
             wrapper.OnQuoteArrived += quotes.Add;
         }
 
-        /// <summary>Takes results until one of the kind (OnConnected comes twice, from Connect and its reply).</summary>
+        /// <summary>Takes results until one of the kind.</summary>
         private string NextResult(string kind)
         {
             while (true)
@@ -53,10 +53,11 @@ namespace ZensaTix.Tests
         }
 
         [Fact]
-        public void ConnectReportsSuccess()
+        public void ConnectReportsSuccessOnce()
         {
             wrapper.Connect();
             Assert.Equal("connected True ", NextResult("connected"));
+            Assert.False(results.TryTake(out string again, 1000), again);
         }
 
         [Fact]

@@ -37,6 +37,8 @@ namespace ZensaTix.Tests
             front.Send("LOGOUTHK1", accountNo: "C001");
             Assert.Equal("00000", front.WaitFor("LOGOUTHK1").errorCode);
             Assert.DoesNotContain("LOGOUTHK1", front.Codes());
+            // Logged in again on the same instance, the list queries are answered again.
+            front.Login();
         }
 
         [Fact]
@@ -84,6 +86,13 @@ namespace ZensaTix.Tests
         public void TheFiveListsAnswerTheAccountsState()
         {
             string host = TradeFront.NewHost();
+            // A list query that the exchange answers with an error passes the error on.
+            var late = new TradeFront(host);
+            string[] lists = { "HoldStLs", "OrdeStLs", "FillStLs" };
+            foreach (string code in lists) late.Send(code);
+            foreach (NetInfo failed in lists.Select(code => late.WaitFor(code)))
+                Assert.Equal(new[] { "11000", "4:not logged in" }, new[] { failed.errorCode, failed.errorMsg });
+
             var front = new TradeFront(host).Login();
             var other = new TradeFront(host).Login("A002", "222222");
             front.Order("1", "5200", "10", code: "12");
@@ -104,7 +113,13 @@ namespace ZensaTix.Tests
             var order = TradeFront.Records<OrderResponseInfo>(front.WaitFor("OrdeStLs")).Single();
             Assert.Equal(new[] { "4", "3", "5200" }, new[] { order.filledNumber, order.orderState, order.filledPrice });
             var fill = TradeFront.Records<FilledResponseInfo>(front.WaitFor("FillStLs")).Single();
-            Assert.Equal(new[] { "4", "5200", order.orderNo }, new[] { fill.filledNumber, fill.filledPrice, fill.orderNo });
+            Assert.Equal(new[] { "4", "5200", order.orderNo, "" }, new[] { fill.filledNumber, fill.filledPrice, fill.orderNo, fill.errorCode });
+
+            // The fill list of an instance that has not listed the orders yet.
+            late.Send("LOGINHK1", new LoginInfo { userId = "A001", userPwd = "111111" });
+            late.WaitFor("LOGINHK1");
+            late.Send("FillStLs");
+            Assert.Equal(order.orderNo, TradeFront.Records<FilledResponseInfo>(late.WaitFor("FillStLs")).Single().orderNo);
         }
 
         [Fact]
