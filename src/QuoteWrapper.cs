@@ -91,7 +91,7 @@ namespace ZensaTix
 
             #region 连接
             // Connection reply: sets the flag and raises OnConnected, unless Connect already has.
-            if (otherInfo.InfoType == 1)
+            if (otherInfo.InfoType == (int)MarketInfoType.Connect)
             {
                 try
                 {
@@ -107,7 +107,7 @@ namespace ZensaTix
             #region 登录
             // Login reply: on error the message "ErrorID:ErrorMsg" is passed out; on success the
             // session identifiers are stored before subscribers are told.
-            if (otherInfo.InfoType == 3)
+            if (otherInfo.InfoType == (int)MarketInfoType.Login)
             {
                 if (hasError)
                 {
@@ -143,7 +143,7 @@ namespace ZensaTix
             #region 行情
             // Depth quote: every numeric field becomes a string, and the MarketInfo is serialized
             // into the infoT of a NetInfo with code "QUOTE".
-            if (otherInfo.InfoType==5)
+            if (otherInfo.InfoType == (int)MarketInfoType.MarketNotify)
             {
                 try
                 {
@@ -203,13 +203,13 @@ namespace ZensaTix
             #region 订阅合约
             // A failed subscription is logged as an error and reported through
             // OnSubMarketResultArrived.
-            if (otherInfo.InfoType == 2)
+            if (otherInfo.InfoType == (int)MarketInfoType.Error)
             {
                 Log.Log("gold_market", Log.Level.ERROR, "business error! {0}", errorInfo);
                 OnSubMarketResultArrived(false, errorInfo);
             }
             // A subscription reply reports its result the same way.
-            if (otherInfo.InfoType == 6)
+            if (otherInfo.InfoType == (int)MarketInfoType.Subscribe)
             {
                 OnSubMarketResultArrived(!hasError, errorInfo);
             }
