@@ -101,8 +101,7 @@ namespace ZensaTix
         /// Starts as a no-op delegate, so it can be invoked without a null check even when nobody
         /// has subscribed.
         /// </summary>
-        private Action<NetInfo> OnMessageReturnInternel =
-            new Action<NetInfo>(param0 => { });
+        private Action<NetInfo> OnMessageReturnInternel = info => { };
 
         #region 用户及连接管理
 
@@ -227,7 +226,6 @@ namespace ZensaTix
             {
                 string code = info.code;
                 string clientNo = info.clientNo;
-                object infoT = info.infoT;
 
                 // A login request is logged by code only, since its payload carries the user's
                 // password.
@@ -727,11 +725,11 @@ namespace ZensaTix
             // Mapped status 2 is sent as an order reply, status 6 as a cancel reply, and every
             // other status as a status update.
             int status = GetOrderStatus(order.Status);
-            if (status == 2)
+            if (status == (int)OrderStatus.Queued)
             {//委托
                 OrderInsertReturn(SUCCESS_RETURN, "", order);
             }
-            else if (status == 6)
+            else if (status == (int)OrderStatus.AllCancelled)
             {//撤单
                 info.code = "CancStHK";
                 CancelResponseInfo cancel = new CancelResponseInfo()
@@ -760,7 +758,7 @@ namespace ZensaTix
             else
             {
                 info.code = "StatStHK";
-                OrderStatusInfo status1 = new OrderStatusInfo()
+                OrderStatusInfo statusInfo = new OrderStatusInfo()
                 {
                     exchangeNo = GetExchangeCode(order.MarketID),
                     contractNo = order.InstID,
@@ -784,7 +782,7 @@ namespace ZensaTix
                     currPrice = 0.0M,
                     floatProfit = 0.0M
                 };
-                info.infoT = status1.MyToString();
+                info.infoT = statusInfo.MyToString();
                 this.OnMessageReturnInternel(info);
             }
         }
@@ -854,8 +852,8 @@ namespace ZensaTix
                 {
                     // Statuses 5 and 6 count as cancelled. Only those report the cancelling user
                     // and the cancel time.
-                    bool isCancelled = GetOrderStatus(o.Status) == 6
-                        || GetOrderStatus(o.Status) == 5;
+                    bool isCancelled = GetOrderStatus(o.Status) == (int)OrderStatus.AllCancelled
+                        || GetOrderStatus(o.Status) == (int)OrderStatus.PartCancelled;
                     list.Add(new OrderResponseInfo()
                     {
                         userId = LoginUser,
@@ -1290,11 +1288,11 @@ namespace ZensaTix
                 // Weighted mean of the fills for this reference. For example, 2 lots at 400 and 3
                 // at 410 give (800 + 1230) / 5 = 406.
                 var dealList = DealBuffer.Values.Where(d => d.OrderRef == orderRef);
-                double selfWeight = dealList.Sum(d => d.Price * d.Volume);
+                double weightedSum = dealList.Sum(d => d.Price * d.Volume);
                 int totalWeight = dealList.Sum(d => d.Volume);
                 // With no matching deals the total is 0 and 0 is returned, which avoids a division
                 // by zero.
-                return totalWeight == 0 ? 0 : selfWeight / totalWeight;
+                return totalWeight == 0 ? 0 : weightedSum / totalWeight;
             }
         }
 
